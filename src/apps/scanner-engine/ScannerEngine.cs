@@ -67,8 +67,9 @@ namespace FenvaZo
             string verdict = findings.Count == 0 ? "TEMIZ" : "HILE TESPIT EDILDI (" + findings.Count + " adet)";
             output.WriteLine("[SAF] " + verdict);
 
-            string reportPath = Path.Combine(reportDir, "ScanReport_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".html");
-            File.WriteAllText(reportPath, BuildReport(gameDir, modules.Count, findings, unknown, verdict), Encoding.UTF8);
+            DateTime now = DateTime.Now;
+            string reportPath = Path.Combine(reportDir, "ScanReport_" + now.ToString("yyyyMMdd_HHmmss") + ".html");
+            File.WriteAllText(reportPath, BuildReport(now, gameDir, modules.Count, findings, unknown, verdict), Encoding.UTF8);
             output.WriteLine("Tarama Tamamlandi! Rapor: " + reportPath);
             return 0;
         }
@@ -103,12 +104,12 @@ namespace FenvaZo
             return db;
         }
 
-        private static string BuildReport(string gameDir, int scanned, List<KeyValuePair<string, string>> findings, List<string> unknown, string verdict)
+        private static string BuildReport(DateTime time, string gameDir, int scanned, List<KeyValuePair<string, string>> findings, List<string> unknown, string verdict)
         {
             var html = new StringBuilder();
             html.AppendLine("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Prilalio Tarama Raporu</title></head><body>");
             html.AppendLine("<h1>Prilalio Tarama Raporu</h1>");
-            html.AppendLine("<p>Zaman: " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "</p>");
+            html.AppendLine("<p>Zaman: " + time.ToString("yyyy-MM-dd HH:mm:ss") + "</p>");
             html.AppendLine("<p>Oyun klasoru: " + WebUtility.HtmlEncode(gameDir) + "</p>");
             html.AppendLine("<p>Taranan modul: " + scanned + "</p>");
             html.AppendLine("<h2>Bulunan hileler</h2><ul>");
