@@ -2,9 +2,14 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using FenvaZo;
 using Xunit;
+
+// Mono's Windows Forms draws through libgdiplus, which crashes when two threads build forms at once
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace FenvaZo.Tests
 {
@@ -68,6 +73,13 @@ namespace FenvaZo.Tests
             Assert.StartsWith("[HATA] Oyun bulunamadi!", RunEngine("1", reportDir).Last());
             Assert.Equal("Gecersiz secim: 2", RunEngine("2", reportDir).Last());
             Assert.Empty(Directory.GetFiles(reportDir));
+
+            // the launcher's scan shows the engine's error, not a finished scan
+            var form = new LauncherForm();
+            LauncherFormTests.Field<NotifyIcon>(form, "trayIcon").Visible = false;
+            IntPtr window = form.Handle; // as when the form is shown
+            typeof(LauncherForm).GetMethod("RunScanner", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+            Assert.Equal("Durum: Hata: Motor hata ile kapandi! (Kod: 1)", LauncherFormTests.Field<Label>(form, "lblStage").Text);
         }
     }
 }

@@ -27,6 +27,7 @@ namespace FenvaZo
         private DateTime scanStartTime;
         private Process scannerProcess;
         private bool isScanning = false;
+        private bool scanCompleted = false;
         private Color colBackground = Color.FromArgb(10, 10, 15);
         private Color colAccent = Color.FromArgb(0, 255, 190);
         private Color colText = Color.WhiteSmoke;
@@ -371,6 +372,11 @@ namespace FenvaZo
                 Thread.Sleep(100);
 
                 scannerProcess.WaitForExit();
+                if (!scanCompleted && scannerProcess.ExitCode != 0)
+                {
+                    UpdateUI("Hata: Motor hata ile kapandi! (Kod: " + scannerProcess.ExitCode + ")", 0, "Kritik Hata");
+                    return;
+                }
 
                 this.Invoke(new Action(() =>
                 {
@@ -481,6 +487,7 @@ namespace FenvaZo
                 }
                 else if (line.Contains("Tarama Tamamlandi!"))
                 {
+                    scanCompleted = true;
                     UpdateUI("Tamamlandi!", 100, "Tarama Bitti.");
                     try { if (!scannerProcess.HasExited) scannerProcess.Kill(); } catch { }
                 }
