@@ -79,7 +79,7 @@ namespace FenvaZo
         static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
 
         private System.Windows.Forms.Timer watchdogTimer;
-        private string _eName = "Prilalio_Engine";
+        private string engineProcessName = "Prilalio_Engine";
         private NotifyIcon trayIcon;
 
         private void StartWatchdog()
@@ -90,7 +90,7 @@ namespace FenvaZo
             {
                 if (isScanning && btnScan.Text == "KORUMA AKTIF")
                 {
-                    bool engineActive = Process.GetProcessesByName(_eName).Any();
+                    bool engineActive = Process.GetProcessesByName(engineProcessName).Any();
                     if (!engineActive)
                     {
                         ForceCloseGame();
