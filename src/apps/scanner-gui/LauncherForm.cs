@@ -62,8 +62,7 @@ namespace FenvaZo
                 Environment.Exit(0);
             };
 
-            bool isAdmin = IsRunAsAdmin();
-            if (!isAdmin)
+            if (!IsRunAsAdmin())
             {
                 RestartAsAdmin();
             }
@@ -107,8 +106,7 @@ namespace FenvaZo
             string[] gameProcs = { "hl", "cstrike", "cs" };
             foreach (var p in gameProcs)
             {
-                Process[] procs = Process.GetProcessesByName(p);
-                foreach (var proc in procs)
+                foreach (var proc in Process.GetProcessesByName(p))
                 {
                     try { proc.Kill(); } catch { }
                 }
@@ -291,8 +289,7 @@ namespace FenvaZo
 
             if (!isGameOpen)
             {
-                Process[] allProcs = Process.GetProcesses();
-                foreach (Process proc in allProcs)
+                foreach (Process proc in Process.GetProcesses())
                 {
                     try
                     {
