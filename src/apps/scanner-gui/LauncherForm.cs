@@ -127,7 +127,7 @@ namespace FenvaZo
                 {
                     if (stream != null)
                     {
-                        pbLogo.Image = (new Icon(stream, 256, 256)).ToBitmap();
+                        pbLogo.Image = new Icon(stream, 256, 256).ToBitmap();
                     }
                     else if (File.Exists("prilalio2.ico"))
                     {
@@ -575,7 +575,7 @@ namespace FenvaZo
             }
             catch
             {
-                System.Windows.Forms.MessageBox.Show("This application requires Administrator privileges to run correctly.", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                MessageBox.Show("This application requires Administrator privileges to run correctly.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Environment.Exit(1);
             }
         }
